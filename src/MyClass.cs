@@ -1,0 +1,15 @@
+using SQLite.Net.Attributes;
+
+namespace CoreTD
+{
+    /// <summary>
+    /// Holds no state or behavior; the constructor does nothing.
+    /// </summary>
+    public class MyClass
+    {
+        public MyClass()
+        {
+
+        }
+    }
+}
