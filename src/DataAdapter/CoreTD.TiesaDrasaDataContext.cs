@@ -1,6 +1,5 @@
 using CoreTD.Model;
-using SQLite.Net;
-using SQLite.Net.Interop;
+using SQLite;
 using System;
 using System.Collections.Generic;
 using System.IO;
