@@ -9,19 +9,19 @@ namespace CoreTD
         public static class RandomGenerator
         {
             private static Random _random = new Random();
-            private static int m_lastRandom = -1;
+            private static Dictionary<(int, int), int> m_lastRandom = new Dictionary<(int, int), int>();
             public static int GetRandom(int min, int max)
             {
                 // max is exclusive for Random.Next.
                 int random = _random.Next(min, max);
-                // Repeats are redrawn, so consecutive results differ; with a single possible value
-                // such as GetRandom(0, 1) after a 0, this recurses without end.
-                if (m_lastRandom != -1 && m_lastRandom == random)
+                // Repeats are redrawn, so consecutive results of a range differ; a range with a
+                // single possible value, such as GetRandom(0, 1), always gives that value.
+                if (max - min > 1 && m_lastRandom.TryGetValue((min, max), out int last) && last == random)
                 {
                     return GetRandom(min, max);
                 }
-                // The last value is shared across every caller regardless of range.
-                m_lastRandom = random;
+                // The last value is kept for each range, so one range's draw never limits another's.
+                m_lastRandom[(min, max)] = random;
                 return random;
             }
         }

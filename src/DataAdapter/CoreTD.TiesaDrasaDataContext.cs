@@ -251,6 +251,7 @@ namespace CoreTD.DataAdapter
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
