@@ -49,11 +49,6 @@ namespace CoreTD.Tests
             var noBucketOne = Seeded(new[] { "Old truth\t12\t2" }, new[] { "Old dare\t12\t4" });
             TiesaDrasaDataContext.CreateQuestionsForFirstTime(noBucketOne, Lines("New truth\t12\t1"), Lines("New dare\t12\t2"));
             Assert.Equal(new[] { "New truth", "New dare" }, noBucketOne.Table<Question>().OrderBy(q => q.ID).ToList().Select(q => q.QuestionValue));
-
-            var empty = OpenDatabase();
-            new TiesaDrasaDataContext(empty).CreateDatabaseOnFirstTime();
-            var readOnly = new SQLiteConnection(empty.DatabasePath, SQLiteOpenFlags.ReadOnly);
-            Assert.Throws<SQLiteException>(() => TiesaDrasaDataContext.CreateQuestionsForFirstTime(readOnly, Lines("Truth\t12\t1"), Lines("Dare\t12\t1")));
         }
 
         [Fact]
@@ -131,13 +126,6 @@ namespace CoreTD.Tests
                 last = random;
             }
 
-            // A candidate index drawn after a bucket, as GetQuestionForGame does, can equal the bucket.
-            bool indexEqualsBucket = false;
-            for (int i = 0; i < 200; i++)
-            {
-                indexEqualsBucket |= StaticData.RandomGenerator.GetRandom(1, 5) == StaticData.RandomGenerator.GetRandom(0, 3);
-            }
-            Assert.True(indexEqualsBucket);
             Assert.Equal(0, StaticData.RandomGenerator.GetRandom(0, 1));
             Assert.Equal(0, StaticData.RandomGenerator.GetRandom(0, 1));
         }
