@@ -42,7 +42,7 @@ namespace CoreTD.DataAdapter
             }
             List<Question> oldQuestions = new List<Question>();
             // Upper bound is exclusive, so the bucket is 1 to 4; it also never equals the previous
-            // value drawn anywhere by RandomGenerator.
+            // bucket.
             int randomValue = StaticData.RandomGenerator.GetRandom(1, 5);
             Question currentQuestion = null;
             Question newQuestion = null;
@@ -60,7 +60,7 @@ namespace CoreTD.DataAdapter
                     // filter; may still be null.
                     currentQuestion = GetQuestion(typeId);
                 }
-                // The second OrderBy replaces the first, so this ordering matches the query above.
+                // Best quality first, then least recently used.
                 newQuestion = _connection.Table<Question>().Where(q => (q.Type == typeId && q.LastGameSessionId != StaticData.GAMESESSIONID && q.AgeGroup <= ageGroup && q.RandomValue == randomValue)).OrderByDescending(qq => qq.Quality).OrderBy(qq => qq.DateLastUsed).FirstOrDefault();
                 if (newQuestion == null)
                 {
