@@ -38,7 +38,7 @@ namespace CoreTD.DataAdapter
             // An age group of zero is treated as 18, so every question becomes eligible.
             if (ageGroup == 0)
             {
-                ageGroup = 18;
+                ageGroup = StaticData.AgeGroup.Adult;
             }
             List<Question> oldQuestions = new List<Question>();
             // Upper bound is exclusive, so the bucket is 1 to 4; it also never equals the previous
@@ -98,13 +98,12 @@ namespace CoreTD.DataAdapter
             var ageGroup = StaticData.GameInfo.PlayerAgeGroup;
             if (ageGroup == 0)
             {
-                ageGroup = 18;
+                ageGroup = StaticData.AgeGroup.Adult;
             }
             // No session or bucket filter, so the same first match is returned each time.
             var questions = _connection.Table<Question>().Where(q => (q.Type == typeId && q.AgeGroup <= ageGroup));
 
-            var p = questions.FirstOrDefault();
-            return p;
+            return questions.FirstOrDefault();
         }
 
         public void UpdateQuestion(Question question)
@@ -134,7 +133,7 @@ namespace CoreTD.DataAdapter
         static int GetDareQuestionCount(SQLiteConnection db)
         {
             // Counts every row with age group 18, of both types, despite the name.
-            return db.Table<Question>().Count(x => x.AgeGroup == 18);
+            return db.Table<Question>().Count(x => x.AgeGroup == StaticData.AgeGroup.Adult);
         }
         public static bool IsQuestionTableRandomCulumnExist(SQLiteConnection db)
         {
