@@ -40,13 +40,13 @@ namespace CoreTD.DataAdapter
             {
                 ageGroup = StaticData.AgeGroup.Adult;
             }
-            List<Question> oldQuestions = new List<Question>();
+            List<Question> candidateQuestions = new List<Question>();
             // Upper bound is exclusive, so the bucket is 1 to 4; it also never equals the previous
             // bucket.
             int randomValue = StaticData.RandomGenerator.GetRandom(1, 5);
             Question currentQuestion = null;
             Question newQuestion = null;
-            Question goodQuestion = null;
+            Question usedQuestion = null;
 
             lock (locker)
             {
@@ -68,23 +68,23 @@ namespace CoreTD.DataAdapter
                 }
 
                 // Draws from questions already used this session, as the equality check shows.
-                goodQuestion = _connection.Table<Question>().Where(q => (q.Type == typeId && q.LastGameSessionId == StaticData.GAMESESSIONID && q.AgeGroup <= ageGroup && q.RandomValue == randomValue)).OrderBy(qq => qq.Quality).OrderBy(qq => qq.DateLastUsed).FirstOrDefault();
-                if (goodQuestion == null)
+                usedQuestion = _connection.Table<Question>().Where(q => (q.Type == typeId && q.LastGameSessionId == StaticData.GAMESESSIONID && q.AgeGroup <= ageGroup && q.RandomValue == randomValue)).OrderBy(qq => qq.Quality).OrderBy(qq => qq.DateLastUsed).FirstOrDefault();
+                if (usedQuestion == null)
                 {
-                    goodQuestion = GetQuestion(typeId);
+                    usedQuestion = GetQuestion(typeId);
                 }
             }
 
 
-            oldQuestions.Add(currentQuestion);
-            oldQuestions.Add(newQuestion);
-            oldQuestions.Add(goodQuestion);
+            candidateQuestions.Add(currentQuestion);
+            candidateQuestions.Add(newQuestion);
+            candidateQuestions.Add(usedQuestion);
 
 
 
             // Picks one of the three candidates; entries can be null when no question of the type
             // fits the age.
-            return oldQuestions[StaticData.RandomGenerator.GetRandom(0, oldQuestions.Count)];
+            return candidateQuestions[StaticData.RandomGenerator.GetRandom(0, candidateQuestions.Count)];
         }
 
 
@@ -130,9 +130,9 @@ namespace CoreTD.DataAdapter
         }
         #region Static
 
-        static int GetDareQuestionCount(SQLiteConnection db)
+        static int GetAgeGroup18QuestionCount(SQLiteConnection db)
         {
-            // Counts every row with age group 18, of both types, despite the name.
+            // Counts every row with age group 18, of both types.
             return db.Table<Question>().Count(x => x.AgeGroup == StaticData.AgeGroup.Adult);
         }
         public static bool IsQuestionTableRandomCulumnExist(SQLiteConnection db)
@@ -178,10 +178,10 @@ namespace CoreTD.DataAdapter
             if (IsQuestionTableExist(db))
             {
 
-                int dareCount = GetDareQuestionCount(db);
+                int ageGroup18Count = GetAgeGroup18QuestionCount(db);
                 // Reseeds when the bucket check fails or there are at least 116 age 18 rows;
                 // otherwise existing data is kept.
-                if (!IsQuestionTableRandomCulumnExist(db) || dareCount >= AGEGROUP18QESTIONSCOUNT * 2)
+                if (!IsQuestionTableRandomCulumnExist(db) || ageGroup18Count >= AGEGROUP18QESTIONSCOUNT * 2)
                 {
 
                     // this is  not my data just remove it
@@ -195,10 +195,10 @@ namespace CoreTD.DataAdapter
 
 
             List<Question> questions = new List<Question>();
-            using (var orders = new StreamReader(thuthQuestions))
+            using (var reader = new StreamReader(thuthQuestions))
             {
                 string line = string.Empty;
-                while ((line = orders.ReadLine()) != null)
+                while ((line = reader.ReadLine()) != null)
                 {
                     string[] data = line.Split('\t');
                     // Lines without exactly three tab fields are skipped; a non-numeric age or
@@ -218,10 +218,10 @@ namespace CoreTD.DataAdapter
                     }
                 }
             }
-            using (var orders = new StreamReader(dareQuestions))
+            using (var reader = new StreamReader(dareQuestions))
             {
                 string line = string.Empty;
-                while ((line = orders.ReadLine()) != null)
+                while ((line = reader.ReadLine()) != null)
                 {
                     string[] data = line.Split('\t');
                     if (data.Length == 3)
